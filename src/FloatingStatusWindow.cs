@@ -64,6 +64,7 @@ namespace FloatingStatusWindowLibrary
             ContextMenuStrip = label.ContextMenuStrip = menu;
             notifyIcon = new NotifyIcon { Icon = source.Icon, Text = source.Name, ContextMenuStrip = menu };
 
+            // 適用中の保存で上書きされる前に位置を取っておく
             var bounds = settings.Bounds;
             Locked = settings.Locked;
             ApplyAppearance();
